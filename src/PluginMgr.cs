@@ -34,7 +34,7 @@ public class PluginMgr : Singleton<PluginMgr>
     //Cloud
     private CloudInitState _cloudInitState;
     /// <summary>
-    /// Stays false until a merge or full upload finishes; it gates every cloud write.
+    /// Stays false until a merge or full upload starts; it gates every cloud write.
     /// </summary>
     private bool _cloudUploadPossible;
     /// <summary>
@@ -1087,13 +1087,16 @@ public class PluginMgr : Singleton<PluginMgr>
     /// <summary>
     /// Merges only when the cloud has been written at least once. Most values follow "larger wins":
     /// the cloud value is taken if it is higher, and the local value is uploaded if it is higher.
-    /// Counters that only grow can therefore never move backwards. _cloudUploadPossible is set only
-    /// at the end, so uploads are allowed from then on.
+    /// Counters that only grow can therefore never move backwards. _cloudUploadPossible is set first,
+    /// as in NPCloudSaveAllData, or EnableCloudSync would reject the merge's own uploads.
     /// </summary>
     public void MergeNPCloudData()
     {
         if (_cloudInitState == CloudInitState.InitSuccess && _firstSet == 333)
         {
+            //준비 완료
+            _cloudUploadPossible = true;
+
             //마지막 스테이지
             int lastLevel = (int)NPBinding.CloudServices.GetLong(GetNPCloudKey(SaveCloudType.LastClearLevel));
             if (lastLevel != DataMgr.Instance.GetLastClearLevel())
@@ -1496,10 +1499,6 @@ public class PluginMgr : Singleton<PluginMgr>
                     }
                 }
             }
-
-
-            //준비 완료
-            _cloudUploadPossible = true;
         }
 
     }

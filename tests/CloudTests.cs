@@ -131,6 +131,47 @@ public class CloudTests
     }
 
     [Fact]
+    public void MergeUploadsWhatIsLargerHere()
+    {
+        PluginMgr plugin = StartWithUsedCloud();
+        Cloud.SetLong("LCL", 9);
+        Cloud.SetLong("GoldGot", 200);
+        Cloud.SetList("Option", new List<int> { 0, 0, 0, 0, 0 });
+        Cloud.SetList("Skin", new List<int> { 0, 1, 3 });
+        DataMgr data = DataMgr.Instance;
+        data.SetLastClearLevel(12);
+        data.SetDefenceLevelBestScore(1, 70);
+        data.SetNoAds(true);
+        data.AddSkinOpen(1);
+        data.AddSkinOpen(5);
+        plugin.AddGold(500);
+        plugin.InitNPCloud();
+        plugin.CheckCloudState();
+
+        Assert.Equal(new long[] { 12, 70, 500 }, new[] { "LCL", "SurvivalRecord_1", "GoldGot" }.Select(Cloud.GetLong));
+        Assert.Equal(1, CloudList("Option")[(int)DataMgr.OptionInfo.noAds]);
+        Assert.Equal(new[] { 0, 1, 5, 3 }, CloudList("Skin"));
+        Assert.True(data.GetSkinOpen(3));
+    }
+
+    [Fact]
+    public void MergedFlagsOnlyMoveFromZeroToOne()
+    {
+        PluginMgr plugin = StartWithUsedCloud();
+        Cloud.SetList("Option", new List<int> { 0, 0, 1, 0, 0 });
+        DataMgr data = DataMgr.Instance;
+        data.SaveShowReviewPopup();
+        data.SetAllSkillOpen(true);
+        data.SetDetaileButtonHold(true);
+        plugin.InitNPCloud();
+        plugin.CheckCloudState();
+
+        Assert.True(data.GetShowReviewPopup() && data.GetAllSkillOpen());
+        Assert.False(data.GetDetaileButtonHold());
+        Assert.Equal(new[] { 1, 0, 1, 0, 1 }, CloudList("Option"));
+    }
+
+    [Fact]
     public void MergedLevelRecordsKeepTheLargerOfEachEntry()
     {
         PluginMgr plugin = StartWithUsedCloud();
