@@ -45,14 +45,15 @@ public class DataMgr : Singleton<DataMgr>
     private Dictionary<string, string> _gameSettingData;
     private FileSaveData _saveData;
 
+    private static string SavePath => Path.Combine(Application.persistentDataPath, _saveFileName);
+
     protected override void Awake()
     {
         base.Awake();
         _multiLangMgr = new MultiLangMgr(ReadTable("MultiLang.txt"));
         _gameSettingData = ReadTable("GameSetting.txt");
 
-        string path = Path.Combine(Application.persistentDataPath, _saveFileName);
-        _saveData = File.Exists(path) ? JsonUtility.FromJson<FileSaveData>(File.ReadAllText(path)) : new FileSaveData();
+        _saveData = File.Exists(SavePath) ? JsonUtility.FromJson<FileSaveData>(File.ReadAllText(SavePath)) : new FileSaveData();
     }
 
     /// <summary>
@@ -67,7 +68,7 @@ public class DataMgr : Singleton<DataMgr>
 
     public void SaveOption()
     {
-        File.WriteAllText(Path.Combine(Application.persistentDataPath, _saveFileName), JsonUtility.ToJson(_saveData));
+        File.WriteAllText(SavePath, JsonUtility.ToJson(_saveData));
     }
 
     public int GetGameSettingData(int idx)
