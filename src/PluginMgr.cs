@@ -833,7 +833,10 @@ public class PluginMgr : Singleton<PluginMgr>
                     break;
                 case FileSaveData.CloudSyncType.Use:
                     //동기화 시작한다.
-                    MergeNPCloudData();
+                    if (_firstSet == 333)
+                        MergeNPCloudData();
+                    else
+                        NPCloudSaveAllData();
                     break;
                 case FileSaveData.CloudSyncType.NoUse:
                     //업로드나 다운로드는 필요없다
@@ -949,7 +952,7 @@ public class PluginMgr : Singleton<PluginMgr>
                     List<string> rewardSate = new List<string>();
                     for (int j = 0; j < _rewardDate.Length; j++)
                     {
-                        rewardSate.Add(_rewardDate[j].ToShortDateString());
+                        rewardSate.Add(_rewardDate[j].ToString("d", System.Globalization.CultureInfo.InvariantCulture));
                     }
 
                     NPBinding.CloudServices.SetList(GetNPCloudKey(type), rewardSate);
@@ -1309,7 +1312,7 @@ public class PluginMgr : Singleton<PluginMgr>
                     List<DateTime> info = new List<DateTime>();
                     for (int j = 0; j < data.Count; j++)
                     {
-                        info.Add(System.DateTime.Parse(System.Convert.ToString(data[j])));
+                        info.Add(System.DateTime.Parse(System.Convert.ToString(data[j]), System.Globalization.CultureInfo.InvariantCulture));
                     }
 
                     // Year 1 in slot 0 means that side has no cycle. An empty side takes the other

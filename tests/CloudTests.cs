@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using VoxelBusters.NativePlugins;
 using Xunit;
@@ -101,7 +102,7 @@ public class CloudTests
         Assert.Equal(3, Cloud.GetLong("GoldGotUse"));
         Assert.Equal(2, CloudList("ItemGot")[1]);
         Assert.Equal(1, CloudList("ItemUse")[1]);
-        Assert.Equal(DateTime.UtcNow.ToShortDateString(), Cloud.GetList("RewordState")[0]);
+        Assert.Equal(DateTime.UtcNow.ToString("d", CultureInfo.InvariantCulture), Cloud.GetList("RewordState")[0]);
     }
 
     [Fact]
@@ -194,7 +195,7 @@ public class CloudTests
     public void MergedRewardDatesFollowTheLaterClaim()
     {
         DateTime today = DateTime.UtcNow.Date, none = new DateTime(1, 1, 1);
-        List<string> Dates(params DateTime[] dates) => dates.Concat(Enumerable.Repeat(none, 8 - dates.Length)).Select(d => d.ToShortDateString()).ToList();
+        List<string> Dates(params DateTime[] dates) => dates.Concat(Enumerable.Repeat(none, 8 - dates.Length)).Select(d => d.ToString("d", CultureInfo.InvariantCulture)).ToList();
 
         PluginMgr plugin = StartWithUsedCloud();
         plugin.InitPF();
@@ -209,6 +210,49 @@ public class CloudTests
         Cloud.SetList("RewordState", Dates(today.AddDays(-2)));
         plugin.MergeNPCloudData();
         Assert.Equal(Dates(today.AddDays(-5), none, none, none, none, today), Cloud.GetList("RewordState").Cast<string>());
+    }
+
+    [Fact]
+    public void RewardDatesMergeBetweenDevicesWithOtherDateFormats()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        try
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("en-GB");
+            PluginMgr plugin = Game.Start();
+            plugin.InitPF();
+            plugin.InitDailyRewardState();
+            plugin.InitNPCloud();
+            plugin.CheckCloudState();
+            plugin.SaveDailyRewardState(0, new DateTime(2026, 3, 14), true);
+            plugin.SaveNPCloudData(PluginMgr.SaveCloudType.RewardState);
+            CloudServices cloud = Cloud;
+
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
+            plugin = StartWithUsedCloud();
+            NPBinding.CloudServices = cloud;
+            plugin.InitDailyRewardState();
+            plugin.InitNPCloud();
+            plugin.CheckCloudState();
+            Assert.Equal(20260314, SIS.DBManager.GetPlayerData(plugin.GetDailyRewardKey(0)).AsInt);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
+    public void UseOnAnEmptyCloudUploadsEverything()
+    {
+        PluginMgr plugin = Game.Start();
+        DataMgr.Instance.SetCloudSyncType(FileSaveData.CloudSyncType.Use);
+        plugin.AddGold(40);
+        plugin.InitNPCloud();
+        plugin.CheckCloudState();
+
+        Assert.True(plugin.EnableCloudSync());
+        Assert.Equal(new long[] { 333, 40 }, new[] { "FirstSet", "GoldGot" }.Select(Cloud.GetLong));
     }
 
     [Fact]
