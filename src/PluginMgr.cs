@@ -244,7 +244,7 @@ public class PluginMgr : Singleton<PluginMgr>
         int m_sec = 60 * 60 * 24;
         DeleteAllLocalNoti();
         int idx = 1;
-        for (int i = todayIdx + 1; i < 8; i++)
+        for (int i = todayIdx + 1; i < _rewardDate.Length; i++)
         {
             AddLocalNoti(0, idx * m_sec);
             idx++; 
@@ -648,7 +648,7 @@ public class PluginMgr : Singleton<PluginMgr>
                 int idx = span.Days;
                 // Offsets of 8 or more fall outside the array and restart the cycle below instead
                 // of indexing past its end.
-                if (idx < 8)
+                if (idx < _rewardDate.Length)
                 {
                     // A slot that already holds a real date means today's reward was taken, so it
                     // is not granted twice.
@@ -879,7 +879,7 @@ public class PluginMgr : Singleton<PluginMgr>
         {
             //클리어시간, 난이도, 완성도, 스타, 보상상태 순서
             DataMgr.Instance.SetLevelClearInfo(ref _levelClearInfoList, difficulty, levelIdx);
-            _levelClearInfoList[4] = GetStoryModeGoldRewardInfo(difficulty, levelIdx);
+            _levelClearInfoList[(int)DataMgr.LevelClearInfo.RewardStateInfo] = GetStoryModeGoldRewardInfo(difficulty, levelIdx);
 
             NPBinding.CloudServices.SetList(GetNPCloudKey(SaveCloudType.StoryLevelClearInfo, difficulty, levelIdx), _levelClearInfoList);
         }
@@ -1142,14 +1142,14 @@ public class PluginMgr : Singleton<PluginMgr>
                     int goldStarCount = GetStoryModeGoldRewardInfo(j, i);
                     // Index 4 is the gold reward star count; the larger of local and cloud is kept
                     // on both sides.
-                    if (info[4] > goldStarCount)
+                    if (info[(int)DataMgr.LevelClearInfo.RewardStateInfo] > goldStarCount)
                     {
-                        SetStoryModeGoldRewardInfo(j, i, info[4]);
+                        SetStoryModeGoldRewardInfo(j, i, info[(int)DataMgr.LevelClearInfo.RewardStateInfo]);
                     }
-                    else if (info[4] < goldStarCount)
+                    else if (info[(int)DataMgr.LevelClearInfo.RewardStateInfo] < goldStarCount)
                     {
                         //드라이브에 잇는 값을 내 값으로 바꾸고 업로드한다. 
-                        info[4] = goldStarCount;
+                        info[(int)DataMgr.LevelClearInfo.RewardStateInfo] = goldStarCount;
                         uploadRequire = true; 
                     }
 
