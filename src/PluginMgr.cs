@@ -501,7 +501,7 @@ public class PluginMgr : Singleton<PluginMgr>
     /// </summary>
     public void AddGold(int num)
     {
-        DBManager.IncreasePlayerData(_ggKey, (double)num);
+        DBManager.IncreasePlayerData(_ggKey, num);
         SaveNPCloudData(SaveCloudType.GoldGot);
     }
 
@@ -510,7 +510,7 @@ public class PluginMgr : Singleton<PluginMgr>
     /// </summary>
     public void UseGold(int num)
     {
-        DBManager.IncreasePlayerData(_ugkey, (double)num);
+        DBManager.IncreasePlayerData(_ugkey, num);
         SaveNPCloudData(SaveCloudType.GoldUse);
     }
 
@@ -1082,8 +1082,7 @@ public class PluginMgr : Singleton<PluginMgr>
 
             // Cloud gold is derived the same way as local gold, received minus spent, then cast to
             // int.
-            long goldSum = gotGold - useGold;
-            _currentCloudDataInfo.gold = (int)goldSum;
+            _currentCloudDataInfo.gold = (int)(gotGold - useGold);
         }
     }
 
@@ -1801,7 +1800,7 @@ public class PluginMgr : Singleton<PluginMgr>
     //디펜스에서는 호출하지 않도록 주의하자
     public void UnityAnalytics_GoldUse(UseGoldType type, int option, int useGold)
     {
-        AnalyticsResult ar = Analytics.CustomEvent("UseGold", new Dictionary<string, object>() {
+        Analytics.CustomEvent("UseGold", new Dictionary<string, object>() {
        { "Type", (int)type },
        { "SubType", option },
        { "Gold", useGold },
