@@ -241,18 +241,18 @@ public class PluginMgr : Singleton<PluginMgr>
     /// </summary>
     public void SetDailyRewardNoti(int todayIdx)
     {
-        int m_sec = 60 * 60 * 24;
+        int daySec = 60 * 60 * 24;
         DeleteAllLocalNoti();
         int idx = 1;
         for (int i = todayIdx + 1; i < _rewardDate.Length; i++)
         {
-            AddLocalNoti(0, idx * m_sec);
+            AddLocalNoti(0, idx * daySec);
             idx++; 
         }
         idx += 7;
-        AddLocalNoti(0, idx * m_sec);
+        AddLocalNoti(0, idx * daySec);
         idx += 14;
-        AddLocalNoti(0, idx * m_sec);
+        AddLocalNoti(0, idx * daySec);
     }
     public void InitPF()
     {
@@ -1166,12 +1166,12 @@ public class PluginMgr : Singleton<PluginMgr>
             //디펜스 모드
             for (int j = 0; j < DataMgr.Instance.GetDefenceDifficultyLevelMax(); j++)
             {
-                long downLoadName = NPBinding.CloudServices.GetLong(GetNPCloudKey(SaveCloudType.SurvivalRecord, j));
-                if (downLoadName != DataMgr.Instance.GetDefenceLevelScore(j))
+                long downLoadScore = NPBinding.CloudServices.GetLong(GetNPCloudKey(SaveCloudType.SurvivalRecord, j));
+                if (downLoadScore != DataMgr.Instance.GetDefenceLevelScore(j))
                 {
-                    if (downLoadName > DataMgr.Instance.GetDefenceLevelScore(j))
+                    if (downLoadScore > DataMgr.Instance.GetDefenceLevelScore(j))
                     {
-                        DataMgr.Instance.SetDefenceLevelBestScore(j, (int)downLoadName);
+                        DataMgr.Instance.SetDefenceLevelBestScore(j, (int)downLoadScore);
                     }
                     else
                     {
@@ -1482,12 +1482,12 @@ public class PluginMgr : Singleton<PluginMgr>
 
                         for (int j = 0; j < info.Count; j++)
                         {
-                            int localGot = GetItemUseCount(j);
-                            if (info[j] > localGot)
+                            int localUse = GetItemUseCount(j);
+                            if (info[j] > localUse)
                             {
                                 SetUseItemCount(j, info[j]);
                             }
-                            else if (info[j] < localGot)
+                            else if (info[j] < localUse)
                             {
                                 uploadRequire = true;
                             }
